@@ -91,9 +91,9 @@ public class Pedestrian : MonoBehaviour
     public void unRagdoll()
     {
         this.init();
-        this.myAnimator.enabled = false;
-        this.myRigidBody.useGravity = true;
-        this.myRigidBody.isKinematic = false;
+        this.myAnimator.enabled = true;
+        this.myRigidBody.useGravity = false;
+        this.myRigidBody.isKinematic = true;
     }
 
     //---------------------------------------------
@@ -248,9 +248,9 @@ public class Pedestrian : MonoBehaviour
         this.rotationList = new List<Quaternion>();
         this.scaleList = new List<Vector3>();
         this.nameList = new List<string>();
-        Debug.Log("Added " + this.nameList.Count);
 
         Recurse(this.transform, true);
+        Debug.Log("Added " + this.nameList.Count);
     }
 
     [ContextMenu("PastePose")]
