@@ -28,14 +28,20 @@ Run("cleanup", pedestrian.cleanup);
 Run("setNewParent", () => pedestrian.setNewParent(new GameObject("bench").transform));
 Run("pose the hands", () => { Pose(lhand, -0.2f, 0f); Pose(rhand, 0.3f, 90f); });
 Run("CopyPose", pedestrian.CopyPose);
-Run("move the hands", () => { Pose(lhand, 0f, 0f); Pose(rhand, 0f, 0f); });
+Run("move the hands", MoveHands);
 Run("PastePose", pedestrian.PastePose);
-Run("move the hands", () => { Pose(lhand, 0f, 0f); Pose(rhand, 0f, 0f); });
+Run("move the hands", MoveHands);
 Run("sit as a gangster", () => { pedestrian.isGangster = true; pedestrian.sit(); });
 Run("PastePoseX left from right", () => pedestrian.PastePoseX(true, false));
 Run("pose the left hand", () => Pose(lhand, -0.4f, 45f));
 Run("CopyPose", pedestrian.CopyPose);
 Run("PastePoseX right from left", () => pedestrian.PastePoseX(false, true));
+
+void MoveHands()
+{
+    Pose(lhand, 0f, 0f);
+    Pose(rhand, 0f, 0f);
+}
 
 void Pose(Transform bone, float x, float turn)
 {
