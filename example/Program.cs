@@ -73,11 +73,11 @@ Dictionary<string, string> Snapshot()
         ["found"] = $"renderer on {pedestrian.myRenderer}, animator on {pedestrian.myAnimator}, rigidbody on {pedestrian.myRigidBody}",
         ["active"] = pedestrian.gameObject.activeSelf.ToString(),
         ["animator"] = $"{animator.state ?? "none"} blending {animator.blendTime}s, enabled {animator.enabled}",
-        ["materials"] = string.Join(", ", pedestrian.GetComponentInChildren<SkinnedMeshRenderer>().materials.Select(m => m.name)),
-        ["colliders enabled"] = string.Join(", ", pedestrian.GetComponentsInChildren<Collider>().Select(c => c.enabled)),
+        ["materials"] = string.Join(", ", pedestrian.GetComponentsInChildren<SkinnedMeshRenderer>(true)[0].materials.Select(m => m.name)),
+        ["colliders enabled"] = string.Join(", ", pedestrian.GetComponentsInChildren<Collider>(true).Select(c => c.enabled)),
         ["rigidbody"] = $"gravity {rigidbody.useGravity}, kinematic {rigidbody.isKinematic}",
     };
-    foreach (Transform t in pedestrian.GetComponentsInChildren<Transform>())
+    foreach (Transform t in pedestrian.GetComponentsInChildren<Transform>(true))
     {
         state[t.name] = $"under {t.parent?.name ?? "nothing"} at {t.localPosition} turned {t.localRotation}";
     }

@@ -30,5 +30,5 @@ public static class Rig
         return bone;
     }
 
-    public static Transform Find(Component root, string name) => root.GetComponentsInChildren<Transform>().First(t => t.name == name);
+    public static Transform Find(Component root, string name) => root.GetComponentsInChildren<Transform>(true).First(t => t.name == name);
 }

@@ -60,7 +60,7 @@ public class Pedestrian : MonoBehaviour
 
     public void disableCollision()
     {
-        Collider[] allCols = this.GetComponentsInChildren<Collider>();
+        Collider[] allCols = this.GetComponentsInChildren<Collider>(true);
         foreach (Collider c in allCols)
         {
             c.enabled = false;
@@ -71,7 +71,7 @@ public class Pedestrian : MonoBehaviour
 
     public void enableCollision()
     {
-        Collider[] allCols = this.GetComponentsInChildren<Collider>();
+        Collider[] allCols = this.GetComponentsInChildren<Collider>(true);
         foreach (Collider c in allCols)
         {
             c.enabled = true;
@@ -323,11 +323,12 @@ public class Pedestrian : MonoBehaviour
                 inTransform.localPosition = this.positionList[index];
                 inTransform.localRotation = this.rotationList[index];
                 inTransform.localScale = this.scaleList[index];
-                if (leftToRightFlip)
+                if (leftToRightFlip && this.nameList.Contains(checkName))
                 {
                     // Once its mirror has been applied, the entry stored under this bone's own
-                    // name is dropped, so the lists shrink during a mirrored paste. Later bones
-                    // still find their entries because lookups go by name, never by position.
+                    // name is dropped, so the lists shrink during a mirrored paste; a later
+                    // mirrored paste finds it gone and drops nothing. Later bones still find
+                    // their entries because lookups go by name, never by position.
                     oldIndex = this.nameList.IndexOf(checkName);
                     index = oldIndex;
                     this.positionList.RemoveAt(index);

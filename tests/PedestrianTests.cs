@@ -13,7 +13,7 @@ public class PedestrianTests
         return pedestrian;
     }
 
-    static bool[] Colliders(Pedestrian pedestrian) => pedestrian.GetComponentsInChildren<Collider>().Select(c => c.enabled).ToArray();
+    static bool[] Colliders(Pedestrian pedestrian) => pedestrian.GetComponentsInChildren<Collider>(true).Select(c => c.enabled).ToArray();
 
     [Fact]
     public void Awake_FindsItsParts_IdlesAtOnce_AndDressesOnlyWithSkins()
@@ -131,6 +131,7 @@ public class PedestrianTests
         lhand.localPosition = Vector3.up;
         gangster.CopyPose();
         lhand.localPosition = Vector3.zero;
+        gangster.hide();
         gangster.sit();
         Assert.Equal(Vector3.up, lhand.localPosition);
         Assert.False(gangster.myAnimator.enabled);
@@ -189,6 +190,7 @@ public class PedestrianTests
         Transform taker = Rig.Find(pedestrian, takes), giver = Rig.Find(pedestrian, gives);
         (giver.localPosition, giver.localRotation) = (new Vector3(0.1f, 0.5f, 0.2f), new Quaternion(0.1f, 0.2f, 0.3f, 0.9f));
         pedestrian.CopyPose();
+        pedestrian.PastePoseX(leftToRight, rightToLeft);
         pedestrian.PastePoseX(leftToRight, rightToLeft);
         Assert.Equal((new Vector3(-0.1f, 0.5f, 0.2f), new Quaternion(0.1f, -0.2f, -0.3f, 0.9f)), (taker.localPosition, taker.localRotation));
         Assert.Equal((new Vector3(0.1f, 0.5f, 0.2f), new Quaternion(0.1f, 0.2f, 0.3f, 0.9f)), (giver.localPosition, giver.localRotation));

@@ -83,13 +83,18 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public string name => gameObject.name;
 
-        // This object's components of type T, then each child's, parents before children.
-        public T[] GetComponentsInChildren<T>()
+        // This object's components of type T, then each child's, parents before children. Inactive
+        // objects and all below them are passed over unless includeInactive is set.
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
+            if (!includeInactive && !gameObject.activeSelf)
+            {
+                return new T[0];
+            }
             IEnumerable<T> found = gameObject.components.OfType<T>();
             foreach (Transform child in transform)
             {
-                found = found.Concat(child.GetComponentsInChildren<T>());
+                found = found.Concat(child.GetComponentsInChildren<T>(includeInactive));
             }
             return found.ToArray();
         }
