@@ -9,6 +9,7 @@ Pedestrian pedestrian = Rig.Build();
 pedestrian.autoplayIdle = true;
 Animator animator = pedestrian.GetComponentInChildren<Animator>();
 Rigidbody rigidbody = pedestrian.GetComponentInChildren<Rigidbody>();
+SkinnedMeshRenderer renderer = pedestrian.GetComponentInChildren<SkinnedMeshRenderer>();
 Transform lhand = Rig.Find(pedestrian, "lhand"), rhand = Rig.Find(pedestrian, "rhand");
 Dictionary<string, string> last = Snapshot();
 
@@ -73,7 +74,7 @@ Dictionary<string, string> Snapshot()
         ["found"] = $"renderer on {pedestrian.myRenderer}, animator on {pedestrian.myAnimator}, rigidbody on {pedestrian.myRigidBody}",
         ["active"] = pedestrian.gameObject.activeSelf.ToString(),
         ["animator"] = $"{animator.state ?? "none"} blending {animator.blendTime}s, enabled {animator.enabled}",
-        ["materials"] = string.Join(", ", pedestrian.GetComponentsInChildren<SkinnedMeshRenderer>(true)[0].materials.Select(m => m.name)),
+        ["materials"] = string.Join(", ", renderer.materials.Select(m => m.name)),
         ["colliders enabled"] = string.Join(", ", pedestrian.GetComponentsInChildren<Collider>(true).Select(c => c.enabled)),
         ["rigidbody"] = $"gravity {rigidbody.useGravity}, kinematic {rigidbody.isKinematic}",
     };
