@@ -283,7 +283,6 @@ public class Pedestrian : MonoBehaviour
             string checkName = inTransform.name.ToLowerInvariant();
             bool leftToRightFlip = false;
             int index = 0;
-            int oldIndex = 0;
 
 
             if (this.useNames)
@@ -329,8 +328,7 @@ public class Pedestrian : MonoBehaviour
                     // name is dropped, so the lists shrink during a mirrored paste; a later
                     // mirrored paste finds it gone and drops nothing. Later bones still find
                     // their entries because lookups go by name, never by position.
-                    oldIndex = this.nameList.IndexOf(checkName);
-                    index = oldIndex;
+                    index = this.nameList.IndexOf(checkName);
                     this.positionList.RemoveAt(index);
                     this.rotationList.RemoveAt(index);
                     this.scaleList.RemoveAt(index);
