@@ -145,7 +145,7 @@ public class Pedestrian : MonoBehaviour
         // Places the pedestrian 0.1 units above the parent origin with its rotation zeroed.
         this.transform.localPosition = Vector3.zero + (Vector3.up * 0.1f);
 
-        this.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
+        this.transform.localEulerAngles = Vector3.zero;
     }
 
     public void sit()
