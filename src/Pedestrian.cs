@@ -281,7 +281,7 @@ public class Pedestrian : MonoBehaviour
         else
         {
             string checkName = inTransform.name.ToLowerInvariant();
-            bool leftToRightFlip = false;
+            bool mirrored = false;
             int index = 0;
 
 
@@ -296,7 +296,7 @@ public class Pedestrian : MonoBehaviour
                     {
                         nameToCheck = 'r' + nameToCheck.Substring(1, nameToCheck.Length - 1);
                         Debug.Log("checkname from " + checkName + " to " + nameToCheck);
-                        leftToRightFlip = true;
+                        mirrored = true;
                     }
                 }
                 if (rightToLeft)
@@ -305,7 +305,7 @@ public class Pedestrian : MonoBehaviour
                     {
                         nameToCheck = 'l' + nameToCheck.Substring(1, nameToCheck.Length - 1);
                         Debug.Log("checkname from " + checkName + " to " + nameToCheck);
-                        leftToRightFlip = true;
+                        mirrored = true;
                     }
                 }
                 // Names are stored lower-case, so matching ignores case. A bone missing from the
@@ -322,7 +322,7 @@ public class Pedestrian : MonoBehaviour
                 inTransform.localPosition = this.positionList[index];
                 inTransform.localRotation = this.rotationList[index];
                 inTransform.localScale = this.scaleList[index];
-                if (leftToRightFlip && this.nameList.Contains(checkName))
+                if (mirrored && this.nameList.Contains(checkName))
                 {
                     // Once its mirror has been applied, the entry stored under this bone's own
                     // name is dropped, so the lists shrink during a mirrored paste; a later
@@ -337,7 +337,7 @@ public class Pedestrian : MonoBehaviour
 
                 if(leftToRight || rightToLeft)
                 {
-                    if (leftToRightFlip)
+                    if (mirrored)
                     {
                         // Position mirrors the same way: only x changes sign, so (0.1, 0.5, 0)
                         // becomes (-0.1, 0.5, 0).
